@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class DodgeText : MonoBehaviour
+{
+    private Transform position;
+    private bool started;
+
+    public void setup(Transform target)
+    {
+        started = true;
+        position = target;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (!started)
+        {
+            return;
+        }
+
+        transform.position = Camera.main.WorldToScreenPoint(position.position + new Vector3(0.3f, 0.3f));
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class Case : Object
+{
+    protected override void setIndValues()
+    {
+        health = 2;
+    }
+
+    public override void getHit(int amount, Vector2 velocity)
+    {
+        if (invincible) return;
+
+        health -= amount;
+        
+        GetComponent<Rigidbody2D>().velocity = velocity / 2;
+
+        if (health <= 0)
+        {
+            if (transform.parent.GetComponent<BattleGround>() != null)
+            {
+                transform.parent.GetComponent<BattleGround>().removeBarrel(gameObject);
+            }
+
+            destroySequence(velocity);
+            
+            Destroy(gameObject);
+            SoundManager.Instance.playSound(breakSounds[Random.Range(0, breakSounds.Length)],transform.position);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class RifleBoss3 : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
