@@ -216,7 +216,7 @@ public class Abilities : MonoBehaviour
         weaponAbility.Play("abilityUse");
     }
 
-    protected void useWeaponAbility()
+    protected virtual void useWeaponAbility()
     {
         Weapon wep = transform.Find("FireObject").GetChild(0).GetComponent<Weapon>();
         if (!canUseWeaponAbility)
@@ -289,7 +289,7 @@ public class Abilities : MonoBehaviour
         return;
     }
     
-    protected void hold(Vector2 mousePos)
+    protected virtual void hold(Vector2 mousePos)
     {
         if (!levelInfo.useForce(PlayerStats.Instance.ForceCost / 0.5f * Time.deltaTime))
         {

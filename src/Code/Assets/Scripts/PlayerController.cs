@@ -7,12 +7,12 @@ public class PlayerController : MonoBehaviour
     private float yMove;
     private Vector2 mousePos;
 
-    private Vector2 movement;
+    protected Vector2 movement;
     public Rigidbody2D player;
     public Camera cam;
     private LevelInfo levelInfo;
 
-    Animator animator;
+    protected Animator animator;
     private bool mobile = true;
     Transform aimObject;
     private bool vanished;
@@ -29,7 +29,7 @@ public class PlayerController : MonoBehaviour
     }
 
     // Update is called once per frame
-    void Update()
+    protected void Update()
     {
         if (Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.Escape)) 
         {
@@ -254,7 +254,7 @@ public class PlayerController : MonoBehaviour
         return mobile;
     }
 
-    void FixedUpdate()
+    protected void FixedUpdate()
     {
         if (levelInfo.getPaused())
         {
@@ -298,7 +298,7 @@ public class PlayerController : MonoBehaviour
         aimObject.RotateAround(player.transform.position, Vector3.forward, anglePrev - aimObject.eulerAngles.z);
     }
 
-    private void changeFaceDir(float angle)
+    public void changeFaceDir(float angle)
     {
         float faceDir;
         if (angle > 30f)

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+
+public class BattleGround : MonoBehaviour {
+    public List<GameObject> doors;
+    private List<GameObject> enemies;
+    private List<GameObject> barrels;
+    private List<GameObject> explBarrels;
+
+    // the room's enemies and objects are children of the battleground
+    void Start() {
+        enemies = new List<GameObject>();
+        barrels = new List<GameObject>();
+        explBarrels = new List<GameObject>();
+        foreach (Transform child in transform) {
+            if (child.GetComponent<Enemy>() != null) {
+                enemies.Add(child.gameObject);
+            }
+            else if (child.GetComponent<ExplBarrel>() != null) {
+                explBarrels.Add(child.gameObject);
+            }
+            else if (child.GetComponent<Object>() != null) {
+                barrels.Add(child.gameObject);
+            }
+        }
+    }
+
+    void OnTriggerEnter2D(Collider2D collision) {
+        if (collision.gameObject.tag != "Player" || enemies.Count == 0) {
+            return;
+        }
+        PlayerController playerController = collision.gameObject.GetComponent<PlayerController>();
+        if (playerController.getIsFighting()) {
+            return;
+        }
+        foreach (GameObject door in doors) {
+            door.GetComponent<Door>().changeState("ACTIVE");
+        }
+        Pathfinding.Instance.generateArray(transform.parent.Find("Minimap").GetComponent<Tilemap>());
+        playerController.setIsFighting(true);
+    }
+
+    public void removeEnemy(GameObject enemy) {
+        enemies.Remove(enemy);
+        if (enemies.Count == 0) {
+            foreach (GameObject door in doors) {
+                door.GetComponent<Door>().changeState("IDLE");
+            }
+            GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerController>().setIsFighting(false);
+        }
+    }
+
+    public void removeBarrel(GameObject barrel) {
+        barrels.Remove(barrel);
+    }
+
+    public void removeExplBarrel(GameObject explBarrel) {
+        explBarrels.Remove(explBarrel);
+    }
+
+    public void dropAggro() {
+        foreach (GameObject enemy in enemies) {
+            enemy.GetComponent<Enemy>().dropAggro();
+        }
+    }
+}
