@@ -155,6 +155,10 @@ namespace UnityEngine
             if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) delta.x = 0;
             if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) delta.y = 0;
             rb.position += delta;
+            // the contact stops the motion into it
+            Vector2 n = delta.normalized;
+            float into = rb.velocity.x * n.x + rb.velocity.y * n.y;
+            if (into < 0) rb.velocity -= n * into;
         }
         static bool Touching(Collider2D c) => !c.destroyed && c.enabled && c.gameObject.activeInHierarchy;
         static void Deliver(GameObject go, bool trigger, Collider2D other)
