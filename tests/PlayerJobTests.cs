@@ -159,4 +159,141 @@ public class PlayerJobTests
         Game.Run("press Alpha1", "wait 80");
         Assert.NotEqual(Vector2.zero, Game.HeroPos);
     }
+
+    [Fact]
+    public void XAtForceLevelFiveReleasesShockwavesAndRingsOfShotsWhileInvincible()
+    {
+        Game.Play("Temple Dungeon");
+        Stats.PlayerEssence = 9999;
+        for (int i = 0; i < 5; i++) Stats.IncreaseForce();
+        Game.Wait(1);
+        Assert.NotNull(GameObject.Find("Ult Ability"));
+        Game.Put(Game.Hero, 14, 0.5f);
+        Game.Put(Enemy("BurstTrooper"), 15, 0.5f);
+        Hold(Enemy("BurstTrooper"));
+        Game.Run("press X", "wait 1");
+        Assert.Equal(30, Info.getForceBar());
+        Assert.True(Info.isInvinc);
+        Assert.NotNull(GameObject.Find("Shockwave(Clone)"));
+        Assert.True(BulletPool.Instance.poolDict["Bullet"].Count(b => b.activeSelf) >= 15);
+        Info.takeDamage();
+        Assert.Equal(6, Info.getPlayerHealth());
+        Assert.True(Game.Health(Enemy("BurstTrooper")) < 6);
+        Game.Run("wait 140");
+        Assert.False(Info.isInvinc);
+        Game.Run("press X", "wait 1");
+        Assert.True(Info.getForceBar() < 120);
+    }
+
+    [Fact]
+    public void TheForceBarShowsSpendingFlashesWhenShortRegainsOnKillsWithItsMultiplierAndMarksTheUltCost()
+    {
+        Game.Play("Temple Dungeon");
+        RectTransform fill = GameObject.Find("Fill").GetComponent<RectTransform>();
+        Game.Run("aim 2 0", "wait 2", "press F", "wait 1");
+        Assert.Equal(-30, fill.offsetMax.x, 2);
+        Make.Set(Info, "forceBar", 5f);
+        Game.Run("wait 80", "press Q");
+        Assert.Equal(5, Info.getForceBar());
+        Assert.Equal(new Color(124 / 255f, 0, 30 / 255f, 1), GameObject.Find("Fill").GetComponent<Image>().color);
+        Enemy("Trooper").GetComponent<Enemy>().getHit(9);
+        Assert.Equal(15, Info.getForceBar());
+        Stats.PlayerEssence = 9999;
+        Stats.IncreaseForce();
+        Enemy("AHPTrooper").GetComponent<Enemy>().getHit(9);
+        Assert.Equal(30, Info.getForceBar());
+
+        Make.Set(Stats, "healthLevels", 4);
+        Make.Set(Info, "forceBar", 150f);
+        Make.Set(Info, "playerHealth", 3);
+        Enemy("ShotgunTrooper").GetComponent<Enemy>().getHit(9);
+        Assert.Equal(4, Info.getPlayerHealth());
+        Enemy("BatonTrooper").GetComponent<Enemy>().getHit(9);
+        Assert.Equal(5, Info.getPlayerHealth());
+
+        for (int i = 0; i < 4; i++) Stats.IncreaseForce();
+        Game.Wait(2);
+        RectTransform mark = GameObject.Find("Ult Cost Indicator").GetComponent<RectTransform>();
+        Assert.Equal(90, mark.anchoredPosition.x, 2);
+    }
+
+    [Fact]
+    public void EnemyShotsHurtThenBlinkInvincibleRetaliateDodgeAndTheLastHeartEndsInDeath()
+    {
+        Game.Play("Temple Dungeon");
+        GameObject shot = Shoot();
+        Game.Wait(20);
+        Assert.Equal(5, Info.getPlayerHealth());
+        Assert.False(shot.activeSelf);
+        Assert.True(Info.isInvinc);
+        Assert.Single(GameObject.Find("HealthBar").GetComponentsInChildren<Image>(), h => h.name == "HalfHeart(Clone)");
+        float[] alphas = Enumerable.Range(0, 12).Select(i => { Game.Wait(1); return Game.Hero.GetComponent<SpriteRenderer>().color.a; }).ToArray();
+        Assert.Contains(0f, alphas);
+        Assert.Contains(1f, alphas);
+        Shoot();
+        Game.Wait(20);
+        Assert.Equal(5, Info.getPlayerHealth());
+        Game.Wait(90);
+
+        Make.Set(Stats, "healthLevels", 2);
+        Shoot();
+        Game.Wait(20);
+        Assert.Equal(4, Info.getPlayerHealth());
+        Assert.True(BulletPool.Instance.poolDict["Bullet"].Count(b => b.activeSelf) >= 15);
+        Game.Wait(110);
+
+        Make.Set(Stats, "speedLevels", 5);
+        shot = Shoot();
+        Game.Wait(1);
+        Make.Set(shot.GetComponent<Bomb>(), "roll", 0.1f);
+        Game.Wait(20);
+        Assert.Equal(4, Info.getPlayerHealth());
+        Assert.NotNull(GameObject.Find("DodgeText(Clone)"));
+
+        Make.Set(Info, "playerHealth", 1);
+        Make.Set(Stats, "speedLevels", 0);
+        Shoot();
+        Game.Wait(150);
+        Assert.Equal("Death", Engine.ActiveScene);
+    }
+
+    // an enemy's shot from below the templar
+    static GameObject Shoot() => BulletPool.Instance.spawnFromPool("EnemyBullet", Game.HeroPos + new Vector2(0, -1.5f), 6, Quaternion.identity);
+
+    [Fact]
+    public void BOpensTheUpgradesWhilePausedToBuyWithEssenceUpToMaxAndUnlocksTheUlt()
+    {
+        Game.Play("Temple Dungeon");
+        Stats.PlayerEssence = 30;
+        Game.Run("press B", "wait 1");
+        Assert.True(Info.getPaused());
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal("Essence: 30", Game.Text("Essence"));
+        Assert.Equal("20", Game.Text("Health Option/Buy Button/Cost"));
+        Assert.Equal("LVL 0", Game.Text("Health Option/Level"));
+        var upgrades = GameObject.Find("Achievements").GetComponent<Achievements>();
+        upgrades.onHoverHealthUpgrade();
+        Assert.Equal("LVL <color=green>1</color>", Game.Text("Health Option/Level"));
+        Assert.StartsWith("<color=green>Gain 1 heart.</color>", Game.Text("Health Option/Description"));
+        upgrades.onLeaveHealthUpgrade();
+        Game.Run("click Health Option/Buy Button");
+        Assert.Equal(10, Stats.PlayerEssence);
+        Assert.Equal(8, Info.getPlayerHealth());
+        Assert.Equal("LVL 1", Game.Text("Health Option/Level"));
+        Assert.False(Game.Ui<Button>("Force Option/Buy Button").interactable);
+        Assert.Equal("<color=grey>20</color>", Game.Text("Force Option/Buy Button/Cost"));
+
+        Stats.PlayerEssence = 9999;
+        upgrades.updateUI();
+        for (int i = 0; i < 4; i++) Game.Run("click Health Option/Buy Button");
+        Assert.Equal("<color=grey>MAX</color>", Game.Text("Health Option/Buy Button/Cost"));
+        Assert.False(Game.Ui<Button>("Health Option/Buy Button").interactable);
+        for (int i = 0; i < 5; i++) Game.Run("click Force Option/Buy Button");
+        Assert.NotNull(GameObject.Find("Ult Ability"));
+
+        Game.Run("press B", "wait 1");
+        Assert.Null(GameObject.Find("Achievements"));
+        Assert.False(Info.getPaused());
+        Assert.Equal(1, Time.timeScale);
+    }
 }
