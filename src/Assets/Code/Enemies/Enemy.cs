@@ -93,13 +93,7 @@ public abstract class Enemy : MonoBehaviour
         }
         if(Time.time > timeUntilAlert && state == "PATROL")
         {
-            state = "ALERT";
-            nextAlertTime = alertTime + Time.time;
-
-            GameObject alertEffect = Instantiate(alertEffectPrefab, enemy.position, Quaternion.identity);
-            alertEffect.transform.SetParent(transform);
-            alertEffect.transform.position+=new Vector3(0,1,0);
-            Destroy(alertEffect, 1f);
+            alert();
         }
 
         if(Mathf.Abs(enemy.velocity.normalized.x) <= 0.5){
@@ -168,14 +162,19 @@ public abstract class Enemy : MonoBehaviour
 
         if(sight.collider != null && (sight.collider.gameObject.tag == "Player" && sight.distance <= enemySight*indSight))
         {
-            state = "ALERT";
-            nextAlertTime = alertTime + Time.time;
-
-            GameObject alertEffect = Instantiate(alertEffectPrefab, enemy.position, Quaternion.identity);
-            alertEffect.transform.SetParent(transform);
-            alertEffect.transform.position+=new Vector3(0,1,0);
-            Destroy(alertEffect, 1f);
+            alert();
         }
+    }
+
+    private void alert()
+    {
+        state = "ALERT";
+        nextAlertTime = alertTime + Time.time;
+
+        GameObject alertEffect = Instantiate(alertEffectPrefab, enemy.position, Quaternion.identity);
+        alertEffect.transform.SetParent(transform);
+        alertEffect.transform.position+=new Vector3(0,1,0);
+        Destroy(alertEffect, 1f);
     }
 
     protected virtual void alertAction(RaycastHit2D sight)
