@@ -248,7 +248,7 @@ public static class Kit
     {
         var p = Make.Prefab(name);
         p.tag = tag;
-        p.layer = 2;
+        if (tag == "EnemyProjectile") p.layer = 2;
         Make.Body(p, 0, RigidbodyConstraints2D.None);
         Make.Circle(p, 0.1f, true);
         if (expl) p.AddComponent<ExplBullet>().sootPrefabs = soot;

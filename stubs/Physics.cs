@@ -108,6 +108,15 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
+            List<Collider2D> all = Colliders();
+            List<Collider2D> statics = all.FindAll(c => !c.isTrigger && c.body == null);
+            HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
+            List<(Collider2D, Collider2D)> entered = new List<(Collider2D, Collider2D)>();
+            void touch(Collider2D a, Collider2D b)
+            {
+                var key = a.id < b.id ? (a, b) : (b, a);
+                if (now.Add(key) && !contacts.Contains(key)) entered.Add(key);
+            }
             foreach (GameObject go in Engine.objects.ToArray())
             {
                 Rigidbody2D rb = go.activeInHierarchy ? go.GetComponent<Rigidbody2D>() : null;
@@ -116,14 +125,25 @@ namespace UnityEngine
                 rb.moveTarget = null;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) next.x = pos.x;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) next.y = pos.y;
-                rb.position = next;
+                // small steps, each pushed out of walls, so a body never passes through one
+                List<Collider2D> solid = all.FindAll(c => c.gameObject == go && !c.isTrigger);
+                int steps = solid.Count == 0 ? 1 : Math.Max(1, (int)Math.Ceiling((next - pos).magnitude / 0.1f));
+                for (int i = 0; i < steps; i++)
+                {
+                    rb.position += (next - pos) / steps;
+                    foreach (Collider2D c in solid)
+                        foreach (Collider2D wall in statics)
+                        {
+                            Vector2? push = Penetration(c, wall);
+                            if (push == null) continue;
+                            Shift(rb, push.Value);
+                            touch(c, wall);
+                        }
+                }
                 if (rb.drag > 0) rb.velocity *= 1 / (1 + dt * rb.drag);
                 if ((rb.constraints & RigidbodyConstraints2D.FreezeRotation) == 0) rb.transform.Rotate(new Vector3(0, 0, rb.angularVelocity * dt));
             }
 
-            List<Collider2D> all = Colliders();
-            HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
-            List<(Collider2D, Collider2D)> entered = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
                 {
@@ -132,9 +152,7 @@ namespace UnityEngine
                     if (a.gameObject == b.gameObject || (ra == null && rb == null)) continue;
                     Vector2? push = Penetration(a, b);
                     if (push == null) continue;
-                    var key = a.id < b.id ? (a, b) : (b, a);
-                    now.Add(key);
-                    if (!contacts.Contains(key)) entered.Add(key);
+                    touch(a, b);
                     if (a.isTrigger || b.isTrigger) continue;
                     float share = ra == null || rb == null ? 1 : 0.5f;
                     Shift(ra, push.Value * share);

@@ -173,16 +173,14 @@ public class PlayerJobTests
         Hold(Enemy("BurstTrooper"));
         Game.Run("press X", "wait 1");
         Assert.Equal(30, Info.getForceBar());
-        Assert.True(Info.isInvinc);
+        Assert.InRange(Info.nextInvincTime - Time.time, 2.1f, 2.2f);
         Assert.NotNull(GameObject.Find("Shockwave(Clone)"));
         Assert.True(BulletPool.Instance.poolDict["Bullet"].Count(b => b.activeSelf) >= 15);
         Info.takeDamage();
         Assert.Equal(6, Info.getPlayerHealth());
         Assert.True(Game.Health(Enemy("BurstTrooper")) < 6);
-        Game.Run("wait 140");
-        Assert.False(Info.isInvinc);
-        Game.Run("press X", "wait 1");
-        Assert.True(Info.getForceBar() < 120);
+        Game.Run("wait 60", "press X", "wait 1");
+        Assert.Equal(30, Info.getForceBar());
     }
 
     [Fact]

@@ -105,6 +105,7 @@ public class Shooting : MonoBehaviour
         newWeapon.transform.localScale = weapon.transform.localScale;
         Destroy(weapon.gameObject);
         weapon = newWeapon.GetComponent<Weapon>();
+        LevelInfo.Instance.currWeapon = weaponPrefab;
         ammo = maxAmmo;
         weaponUI.updateSprite(weapon.weaponSprite);
         GetComponent<Abilities>().updateWeaponAbility(weapon.abilitySprite);
