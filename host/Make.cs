@@ -145,10 +145,11 @@ public static class Make
         else Wall(parent, at, a, at + 1, b);
     }
 
-    // a corridor's floor with walls along its sides (east-west unless vertical)
+    // a corridor's floor (a "Corridor" map under the wall layer) with walls along its sides (east-west unless vertical)
     public static void Hall(Transform parent, Tilemap map, Tile tile, int x0, int y0, int x1, int y1, bool vertical = false)
     {
         Fill(map, x0, y0, x1, y1, tile);
+        Fill(map.transform.parent.GetComponent<Tilemap>(), x0, y0, x1, y1, Kit.wall);
         if (!vertical) { Wall(parent, x0, y0 - 1, x1, y0); Wall(parent, x0, y1, x1, y1 + 1); }
         else { Wall(parent, x0 - 1, y0, x0, y1); Wall(parent, x1, y0, x1 + 1, y1); }
     }

@@ -21,7 +21,7 @@ public static class Scenes
 
     static Camera cam;
     static Transform canvas, walls;
-    static Tilemap grid;
+    static Tilemap grid, corridor;
     static GameObject hero, camPos;
 
     // Menu: main menu with options
@@ -69,14 +69,14 @@ public static class Scenes
     {
         var tm = Level<TutorialManager>(0, 0, true, true);
         Ring(walls, grid, Kit.floor, -5, -3, 5, 3, "E-1,1", "W-1,1");
-        Hall(walls, grid, Kit.floor, 6, -1, 8, 1);
+        Hall(walls, corridor, Kit.floor, 6, -1, 8, 1);
         Ring(walls, grid, Kit.floor, 9, -7, 27, 3, "W-1,1", "E-1,1");
         Wall(walls, 12, -3, 24, -2);
-        Hall(walls, grid, Kit.floor, 28, -1, 29, 1);
+        Hall(walls, corridor, Kit.floor, 28, -1, 29, 1);
         Ring(walls, grid, Kit.floor, 30, -4, 40, 4, "W-1,1");
-        Hall(walls, grid, Kit.floor, 41, -1, 72, 1);
+        Hall(walls, corridor, Kit.floor, 41, -1, 72, 1);
         Ring(walls, grid, Kit.floor, 73, -4, 83, 4, "W-1,1");
-        Hall(walls, grid, Kit.floor, -11, -1, -6, 1);
+        Hall(walls, corridor, Kit.floor, -11, -1, -6, 1);
         Ring(walls, grid, Kit.floor, -20, -4, -12, 4, "E-1,1");
         grid.SetTile(new Vector3Int(-18, 2, 0), Kit.exit);
         var doors = new List<GameObject> { Door("Door 0", 8, -1, 9, 1), Door("Door 1", 27, -1, 28, 1), Door("Door 2", 29, -1, 30, 1),
@@ -120,9 +120,9 @@ public static class Scenes
     {
         Level<LevelInfo>(0, 0, false, false);
         Ring(walls, grid, Kit.floor, -5, -4, 5, 4, "E-1,1");
-        Hall(walls, grid, Kit.floor, 6, -1, 9, 1);
+        Hall(walls, corridor, Kit.floor, 6, -1, 9, 1);
         Ring(walls, grid, Kit.floor, 10, -5, 22, 5, "W-1,1", "E-1,1");
-        Hall(walls, grid, Kit.floor, 23, -1, 26, 1);
+        Hall(walls, corridor, Kit.floor, 23, -1, 26, 1);
         Ring(walls, grid, Kit.floor, 27, -4, 37, 4, "W-1,1");
         grid.SetTile(new Vector3Int(35, 2, 0), Kit.exit);
         Room("Start Room", -5, -4, 5, 4, false);
@@ -158,7 +158,7 @@ public static class Scenes
         info.onMinibossFloor = !final;
         info.onFinalbossFloor = final;
         Ring(walls, grid, Kit.floor, -8, -6, 8, 8, "N-1,1");
-        Hall(walls, grid, Kit.floor, -1, 9, 1, 13, true);
+        Hall(walls, corridor, Kit.floor, -1, 9, 1, 13, true);
         Ring(walls, grid, Kit.floor, -4, 14, 4, 20, "S-1,1");
         grid.SetTile(new Vector3Int(0, 18, 0), Kit.exit);
         var room = Room("Boss Room", -8, -6, 8, 8, false);
@@ -243,6 +243,8 @@ public static class Scenes
         vcam.AddComponent<CinemachineBasicMultiChannelPerlin>();
         vcam.AddComponent<ScreenShake>();
         grid = Map("Floor", Go("Grid").transform);
+        corridor = Map("Corridor", Map("Walls", grid.transform.parent).transform);
+        corridor.tag = "Corridor";
         walls = Go("Walls").transform;
         canvas = Hud(talks, tutorial);
         hero = Hero(x, y, tutorial);

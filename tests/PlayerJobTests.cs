@@ -142,6 +142,11 @@ public class PlayerJobTests
         Vector2 from = Game.HeroPos;
         Game.Run("wait 120", "aim 0 0", "wait 2", "press F", "wait 40");
         Assert.NotEqual(from, Game.HeroPos);
+
+        Game.Put(Game.Hero, 20.5f, 0);
+        Game.Run("wait 200", "aim 24.5 0", "wait 2", "press F", "wait 70");
+        Assert.True(Game.Hero.GetComponent<PlayerController>().getIsFighting());
+        Assert.InRange(Game.HeroPos.x, 18, 22);
     }
 
     [Fact]

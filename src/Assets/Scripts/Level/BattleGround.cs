@@ -7,6 +7,7 @@ public class BattleGround : MonoBehaviour {
     private List<GameObject> enemies;
     private List<GameObject> barrels;
     private List<GameObject> explBarrels;
+    private bool fighting;
 
     // the room's enemies and objects are children of the battleground
     void Start() {
@@ -27,23 +28,20 @@ public class BattleGround : MonoBehaviour {
     }
 
     void OnTriggerEnter2D(Collider2D collision) {
-        if (collision.gameObject.tag != "Player" || enemies.Count == 0) {
+        if (collision.gameObject.tag != "Player" || enemies.Count == 0 || fighting) {
             return;
         }
-        PlayerController playerController = collision.gameObject.GetComponent<PlayerController>();
-        if (playerController.getIsFighting()) {
-            return;
-        }
+        fighting = true;
         foreach (GameObject door in doors) {
             door.GetComponent<Door>().changeState("ACTIVE");
         }
         Pathfinding.Instance.generateArray(transform.parent.Find("Minimap").GetComponent<Tilemap>());
-        playerController.setIsFighting(true);
+        collision.gameObject.GetComponent<PlayerController>().setIsFighting(true);
     }
 
     public void removeEnemy(GameObject enemy) {
         enemies.Remove(enemy);
-        if (enemies.Count == 0) {
+        if (enemies.Count == 0 && fighting) {
             foreach (GameObject door in doors) {
                 door.GetComponent<Door>().changeState("IDLE");
             }
