@@ -328,9 +328,7 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime => Engine.FrameTime;
         public static float timeScale { get; set; } = 1;
-        public static int frameCount => Engine.frameCount;
         internal static void Advance(float dt)
         {
             unscaledDeltaTime = dt;

@@ -20,7 +20,6 @@ namespace UnityEngine
         internal static void Reset() { held.Clear(); previous.Clear(); mousePosition = Vector3.zero; }
         public static bool GetKey(KeyCode key) => GetButton(key.ToString());
         public static bool GetKeyDown(KeyCode key) => GetButtonDown(key.ToString());
-        public static bool GetKeyUp(KeyCode key) => GetButtonUp(key.ToString());
         public static bool GetButton(string name) => held.Contains(name);
         public static bool GetButtonDown(string name) => held.Contains(name) && !previous.Contains(name);
         public static bool GetButtonUp(string name) => !held.Contains(name) && previous.Contains(name);
@@ -118,7 +117,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Application.Log(message, LogType.Log); }
-        public static void LogWarning(object message) { Application.Log(message, LogType.Warning); }
         public static void LogError(object message) { Application.Log(message, LogType.Error); }
     }
 
@@ -131,8 +129,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect, texture = texture, name = texture.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect, name = texture.name };
     }
     public class Font : Object { }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
