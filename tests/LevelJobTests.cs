@@ -214,6 +214,8 @@ public class LevelJobTests
         Assert.True(LevelInfo.Instance.getPaused());
         Game.Wait(200);
         Assert.Equal("Upgraded Pistol(Clone)", Game.Hero.transform.Find("FireObject").GetChild(0).name);
+        Assert.Equal("Upgraded Pistol", Game.Ui<Image>("WeaponUI/Weapon").sprite.name);
+        Assert.Equal("Upgraded Pistol Ability", Game.Ui<Image>("Weapon Ability/Icon").sprite.name);
         Assert.Equal(200, PlayerStats.Instance.PlayerEssence);
         Assert.False(LevelInfo.Instance.getPaused());
         Game.Put(Game.Hero, 0.5f, 14);
@@ -330,10 +332,16 @@ public class LevelJobTests
         Assert.True(Game.HeroPos.x > 41);
         Game.Put(Game.Hero, 70, 0);
         Game.Run("wait 2", "hold D 65");
+        Assert.Equal(21, Phase);
         Talk();
         Assert.Equal(22, Phase);
         Game.Run("aim 80 0", "wait 2", "press Q", "wait 120");
         Assert.True(tm.enemies.Skip(4).All(e => e == null));
+        Assert.Equal(24, Phase);
+        float force = LevelInfo.Instance.getForceBar();
+        Game.Run("wait 300", "aim 76 0", "press F", "wait 2");
+        Assert.False(Game.Hero.GetComponent<PlayerController>().isVanished());
+        Assert.Equal(force, LevelInfo.Instance.getForceBar());
         Talk();
         Assert.Equal(25, Phase);
         Assert.Equal("", Game.Run("press B", "wait 2", "click Health Option/Buy Button", "press B", "wait 2", "hold D 70"));
