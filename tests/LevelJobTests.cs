@@ -254,7 +254,7 @@ public class LevelJobTests
             Assert.Same(info, LevelInfo.Instance);
             Assert.Equal(floor, info.floor);
             Assert.StartsWith("Floor: " + floor, Game.Text("StatusBar"));
-            Assert.True(info.maxRooms > rooms || scenes[i] == "Temple Miniboss");
+            Assert.True(info.maxRooms > rooms || scenes[i] != "Temple Dungeon");
             rooms = info.maxRooms;
         }
         Assert.Equal(1f, info.enemySpawnFactor);

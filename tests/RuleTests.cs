@@ -327,13 +327,15 @@ public class RuleTests
     static bool Closed(string door) => GameObject.Find(door).GetComponent<BoxCollider2D>().enabled;
 
     [Fact]
-    public void AClearedRoomKeepsItsDoorsOpenWhenEnteredAgain()
+    public void ARoomFightsTheEnemiesInItAndKeepsItsDoorsOpenOnceCleared()
     {
         Game.Play("Temple Dungeon");
+        var outside = GameObject.Find("AHPTrooper");
+        Game.Put(outside, 24.5f, 0);
         Game.Put(Game.Hero, 16, 0);
         Game.Wait(2);
         Assert.True(Closed("Door 1W") && Closed("Door 1E"));
-        foreach (var e in GameObject.Find("Room 1").GetComponentsInChildren<Enemy>()) e.getHit(99);
+        foreach (var e in GameObject.Find("Room 1").GetComponentsInChildren<Enemy>()) if (e.gameObject != outside) e.getHit(99);
         Assert.False(Closed("Door 1W") || Closed("Door 1E"));
         Game.Wait(60);
         Game.Put(Game.Hero, 7.5f, 0);

@@ -28,14 +28,21 @@ public class BattleGround : MonoBehaviour {
     }
 
     void OnTriggerEnter2D(Collider2D collision) {
-        if (collision.gameObject.tag != "Player" || enemies.Count == 0 || fighting) {
+        if (collision.gameObject.tag != "Player" || fighting) {
             return;
         }
+        // the fight is with the enemies standing in the room, not those that patrolled out of it
+        Tilemap room = transform.parent.Find("Minimap").GetComponent<Tilemap>();
+        List<GameObject> inRoom = enemies.FindAll(enemy => room.HasTile(room.WorldToCell(enemy.transform.position)));
+        if (inRoom.Count == 0) {
+            return;
+        }
+        enemies = inRoom;
         fighting = true;
         foreach (GameObject door in doors) {
             door.GetComponent<Door>().changeState("ACTIVE");
         }
-        Pathfinding.Instance.generateArray(transform.parent.Find("Minimap").GetComponent<Tilemap>());
+        Pathfinding.Instance.generateArray(room);
         collision.gameObject.GetComponent<PlayerController>().setIsFighting(true);
     }
 

@@ -445,7 +445,7 @@ public class LevelInfo : MonoBehaviour {
     }
 
     public void actuallyLoadFloor() {
-        if (onMinibossFloor) {
+        if (onMinibossFloor || onFinalbossFloor) {
             return;
         }
         paused = false;
