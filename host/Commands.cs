@@ -26,6 +26,7 @@ public static class Commands
             case "up": Keys(p[1], false); return "";
             case "aim": Engine.SetMouseWorld(new Vector2(float.Parse(p[1], Inv), float.Parse(p[2], Inv))); return "";
             case "click": return Click(rest);
+            case "hover": return Hover(rest);
             case "set": return Set(p);
             case "load":
                 if (int.TryParse(rest, out int i)) Engine.LoadScene(i); else Engine.LoadScene(rest);
@@ -74,6 +75,19 @@ public static class Commands
         if (b == null) return "no button " + name;
         if (!b.interactable) return "button " + name + " is not interactable";
         b.onClick.Invoke();
+        return "";
+    }
+
+    static GameObject hovered;
+
+    // the pointer leaves the object it was over and enters the active object NAME ("" leaves only)
+    static string Hover(string name)
+    {
+        var go = name == "" ? null : Ui().FirstOrDefault(g => Named(g, name));
+        if (name != "" && go == null) return "no object " + name;
+        if (hovered != null) hovered.GetComponent<PointerEvents>()?.exit.Invoke();
+        hovered = go;
+        if (go != null) go.GetComponent<PointerEvents>()?.enter.Invoke();
         return "";
     }
 

@@ -198,6 +198,12 @@ public static class Make
     public static UnityAction Show(GameObject on, GameObject off) => () => { on.SetActive(true); off.SetActive(false); };
 }
 
+// the editor's event trigger: what runs when the pointer enters or leaves the object
+public class PointerEvents : MonoBehaviour
+{
+    public UnityEvent enter = new UnityEvent(), exit = new UnityEvent();
+}
+
 // the project's assets: blank sprites, clips, tiles, a font, and the prefabs
 public static class Kit
 {

@@ -305,9 +305,9 @@ public static class Scenes
         pause.Inactive();
         var up = Ui("Achievements", c, 0, 0, 600, 400);
         var a = up.AddComponent<Achievements>().Set("upgradeColor", "green").Set("greyColor", "grey");
-        Upgrade(up.transform, "Health Option", -200, a.onClickHealth);
-        Upgrade(up.transform, "Force Option", 0, a.onClickForce);
-        Upgrade(up.transform, "Speed Option", 200, a.onClickSpeed);
+        Upgrade(up.transform, "Health Option", -200, a.onClickHealth, a.onHoverHealthUpgrade, a.onLeaveHealthUpgrade);
+        Upgrade(up.transform, "Force Option", 0, a.onClickForce, a.onHoverForceUpgrade, a.onLeaveForceUpgrade);
+        Upgrade(up.transform, "Speed Option", 200, a.onClickSpeed, a.onHoverSpeedUpgrade, a.onLeaveSpeedUpgrade);
         Txt("Ult Popup", up.transform, "Force level 5 unlocks the ultimate (X).", 0, -170);
         Txt("Essence", up.transform, "", 0, 170);
         var force = Ui("ForceBar", c, 0, -500, 300, 24);
@@ -347,9 +347,12 @@ public static class Scenes
         return c;
     }
 
-    static void Upgrade(Transform parent, string name, float x, UnityAction buy)
+    static void Upgrade(Transform parent, string name, float x, UnityAction buy, UnityAction hover, UnityAction leave)
     {
         var o = Ui(name, parent, x, 0, 180, 300);
+        var pointer = o.AddComponent<PointerEvents>();
+        pointer.enter.AddListener(hover);
+        pointer.exit.AddListener(leave);
         Txt("Level", o.transform, "", 0, 120);
         Txt("Description", o.transform, "", 0, 40);
         var b = Btn("Buy Button", o.transform, 25, -120, buy);

@@ -275,10 +275,13 @@ public class PlayerJobTests
         Assert.Equal("20", Game.Text("Health Option/Buy Button/Cost"));
         Assert.Equal("LVL 0", Game.Text("Health Option/Level"));
         var upgrades = GameObject.Find("Achievements").GetComponent<Achievements>();
-        upgrades.onHoverHealthUpgrade();
-        Assert.Equal("LVL <color=green>1</color>", Game.Text("Health Option/Level"));
-        Assert.StartsWith("<color=green>Gain 1 heart.</color>", Game.Text("Health Option/Description"));
-        upgrades.onLeaveHealthUpgrade();
+        Game.Run("hover Force Option");
+        Assert.Equal("LVL <color=green>1</color>", Game.Text("Force Option/Level"));
+        Assert.StartsWith("<color=green>Increase mana gain by 50%.</color>", Game.Text("Force Option/Description"));
+        Assert.NotNull(Game.Ui<Text>("Ult Popup"));
+        Game.Run("hover");
+        Assert.Equal("LVL 0", Game.Text("Force Option/Level"));
+        Assert.Null(Game.Ui<Text>("Ult Popup"));
         Game.Run("click Health Option/Buy Button");
         Assert.Equal(10, Stats.PlayerEssence);
         Assert.Equal(8, Info.getPlayerHealth());
