@@ -102,7 +102,11 @@ public static class Commands
             var t = Find<Toggle>(name);
             if (t != null) { t.isOn = value == "true" || value == "1" || value == "on"; return ""; }
             var d = Find<Dropdown>(name);
-            if (d != null) { d.value = int.TryParse(value, out int n) ? n : d.options.FindIndex(o => o.text.StartsWith(value)); return ""; }
+            if (d == null) continue;
+            int n = int.TryParse(value, out int i) ? i : d.options.FindIndex(o => o.text.StartsWith(value));
+            if (n < 0) return "no option " + value + " in " + name;
+            d.value = n;
+            return "";
         }
         return "no slider, toggle or dropdown in: " + string.Join(" ", p);
     }
@@ -125,8 +129,17 @@ public static class Commands
               .Append("  health: ").Append(info.getPlayerHealth()).Append('/').Append(PlayerStats.Instance.PlayerHealth)
               .Append("  force: ").Append(F(info.getForceBar())).Append('/').Append(PlayerStats.Instance.PlayerForce)
               .Append("  essence: ").Append(PlayerStats.Instance.PlayerEssence).Append('\n');
+        if (hero != null && Make.Get(hero.GetComponent<Shooting>(), "weapon") is Weapon weapon)
+            sb.Append("weapon: ").Append(weapon.name.Replace("(Clone)", "")).Append('\n');
+        var music = GameObject.Find("Music")?.GetComponent<AudioSource>();
+        if (music != null && music.clip != null && (music.isPlaying || (bool)Make.Get(music, "paused")))
+            sb.Append("music: ").Append(music.clip.name).Append("  volume: ").Append(F(music.volume)).Append(music.isPlaying ? "" : "  paused").Append('\n');
         foreach (var g in Ui())
         {
+            var s = g.GetComponent<Slider>();
+            if (s != null) sb.Append("Slider ").Append(Path(g)).Append(": ").Append(F(s.value)).Append('/').Append(F(s.maxValue)).Append('\n');
+            var o = g.GetComponent<Toggle>();
+            if (o != null) sb.Append("Toggle ").Append(Path(g)).Append(": ").Append(o.isOn ? "on" : "off").Append('\n');
             var t = g.GetComponent<Text>();
             if (t == null || !t.enabled || string.IsNullOrEmpty(t.text)) continue;
             sb.Append("Text ").Append(Path(g)).Append(": ").Append(Line(t.text)).Append('\n');

@@ -35,6 +35,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             PlayerPrefs.prefs.Clear();
+            PlayerPrefs.file = null;
             Random.InitState(0);
             Physics2D.Reset();
             Screen.Reset();
@@ -42,6 +43,8 @@ namespace UnityEngine
             Application.ClearLog();
         }
 
+        // the player program keeps the preferences in a file (tests keep them in memory only)
+        public static void KeepPrefs(string path) { PlayerPrefs.Load(path); }
         public static void RegisterScene(string name, Action build) { scenes.Add((name, build)); }
         public static void LoadScene(string name) { LoadScene(SceneIndex(name)); }
         public static void LoadScene(int index)
@@ -301,7 +304,7 @@ namespace UnityEngine
             if (obj.destroyed) return;
             if (obj is GameObject go)
             {
-                if (go.activeInHierarchy && IsLive(go)) ActivationChanged(go, true);
+                if (go.activeInHierarchy && IsLive(go)) { go.active = false; ActivationChanged(go, true); }
                 go.transform.parentT?.children.Remove(go.transform);
                 go.transform.parentT = null;
                 Kill(go);

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (not Unity): input, camera, screen, preferences, GUI, logging, rendering and
 // audio components. Nothing is drawn or played: these keep the values the scripts set and read.
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -74,10 +76,31 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         internal static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
+        internal static string file;
         public static float GetFloat(string key, float defaultValue = 0) => prefs.TryGetValue(key, out object v) ? (float)v : defaultValue;
         public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out object v) ? (int)v : defaultValue;
-        public static void SetFloat(string key, float value) { prefs[key] = value; }
-        public static void SetInt(string key, int value) { prefs[key] = value; }
+        public static void SetFloat(string key, float value) { prefs[key] = value; Save(); }
+        public static void SetInt(string key, int value) { prefs[key] = value; Save(); }
+
+        // kept on disk as lines "key<TAB>f|i<TAB>value" once the player program names the file
+        internal static void Load(string path)
+        {
+            file = path;
+            if (!File.Exists(path)) return;
+            foreach (string line in File.ReadAllLines(path))
+            {
+                string[] p = line.Split('\t');
+                prefs[p[0]] = p[1] == "f" ? float.Parse(p[2], CultureInfo.InvariantCulture) : (object)int.Parse(p[2]);
+            }
+        }
+        static void Save()
+        {
+            if (file == null) return;
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, object> pair in prefs)
+                lines.Add(pair.Key + "\t" + (pair.Value is float f ? "f\t" + f.ToString("R", CultureInfo.InvariantCulture) : "i\t" + pair.Value));
+            File.WriteAllLines(file, lines);
+        }
     }
 
     public static class Cursor

@@ -431,12 +431,12 @@ public class LevelJobTests
     public void Job26_CtrlBackquoteTogglesTheLogConsole()
     {
         Game.Play("Temple Dungeon");
-        Game.Run("press P", "wait 2", "press P", "wait 2", "press BackQuote", "wait 1");
+        Game.Run("press P", "click Restart", "wait 160", "press BackQuote", "wait 1");
         Assert.DoesNotContain(Engine.GuiDrawn, g => g.StartsWith("TextArea"));
         Game.Run("press LeftControl,BackQuote");
-        Assert.Contains("TextArea:first time", Commands.Show());
-        Game.Run("wait 5");
-        Assert.Contains(Engine.GuiDrawn, g => g.StartsWith("TextArea:first time"));
+        string log = Engine.GuiDrawn.Single(g => g.StartsWith("TextArea:")).Substring(9);
+        Game.Run("press P", "wait 2");
+        Assert.Contains("TextArea:first time\n" + log, Engine.GuiDrawn);
         Game.Run("press LeftControl,BackQuote", "wait 1");
         Assert.DoesNotContain(Engine.GuiDrawn, g => g.StartsWith("TextArea"));
     }

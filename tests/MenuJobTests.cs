@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -8,7 +9,9 @@ public class MenuJobTests
     [Fact]
     public void MainMenuOpensOptionsStartsTheGameShowsTheTutorialAfterTheFirstRunAndQuits()
     {
+        string prefs = Path.GetTempFileName();
         Game.Load("Menu");
+        Engine.KeepPrefs(prefs);
         Game.Wait(2);
         Assert.Null(Game.Ui<Button>("Tutorial Button"));
         Game.Run("click Options", "wait 1");
@@ -16,9 +19,13 @@ public class MenuJobTests
         Assert.Null(Game.Ui<Button>("Start Button"));
         Game.Run("click Back", "click Start Button", "wait 30");
         Assert.Equal("Opening", Engine.ActiveScene);
+        for (int i = 0; i < 8; i++) Game.Run("press Fire1", "wait 2");
+        Game.Wait(320);
+        Assert.Equal("Tutorial", Engine.ActiveScene);
 
-        PlayerPrefs.SetInt("FIRSTTIME", 0);
-        Game.Run("load Menu", "wait 2");
+        Game.Load("Menu");
+        Engine.KeepPrefs(prefs);
+        Game.Wait(2);
         Assert.Equal(new Vector2(-228, -12), Game.Ui<Button>("Tutorial Button").GetComponent<RectTransform>().anchoredPosition);
         Game.Run("click Tutorial Button", "wait 30");
         Assert.Equal("Opening", Engine.ActiveScene);
@@ -26,6 +33,7 @@ public class MenuJobTests
 
         Game.Run("load Menu", "wait 2", "click Quit Button");
         Assert.True(Engine.QuitRequested);
+        File.Delete(prefs);
     }
 
     [Fact]
