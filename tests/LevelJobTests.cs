@@ -358,6 +358,7 @@ public class LevelJobTests
         Assert.Equal(31, Phase);
         Game.Run("hold A 70", "hold W 30", "wait 60");
         Assert.Equal("Temple Dungeon", Engine.ActiveScene);
+        Assert.Single(GameObject.FindGameObjectsWithTag("LevelInfo"));
     }
 
     [Fact]
@@ -411,6 +412,14 @@ public class LevelJobTests
         Assert.Equal(120f, info.getEnemySpeed());
         Assert.Equal(6f, info.getEnemyBulletSpeed());
         Assert.Equal(1f, info.getEnemyFireRate());
+
+        info.activateSense(2, 3);
+        info.nextFloor();
+        Game.Wait(480);
+        Assert.Equal(2, info.floor);
+        Assert.Equal(120f, info.getEnemySpeed());
+        Assert.Equal(300f, info.getPlayerSpeed());
+        Assert.Equal(1f, Music.pitch);
     }
 
     [Fact]

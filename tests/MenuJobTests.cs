@@ -54,6 +54,11 @@ public class MenuJobTests
         Assert.Equal("Tutorial", Engine.ActiveScene);
 
         Game.Load("Opening");
+        Game.Wait(1);
+        var opening = Game.Ui<Opening>("Opening Text");
+        Make.Set(opening, "currIndex", 3).Set("letterIndex", -1).Set("nextLetterTime", 0f);
+        Game.Run("press Fire1");
+        Assert.True(Game.Get<bool>(opening, "finished"));
         PlayerPrefs.SetInt("FIRSTTIME", 0);
         for (int i = 0; i < 8; i++) Game.Run("press Fire1", "wait 2");
         Game.Wait(320);

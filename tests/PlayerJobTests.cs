@@ -112,7 +112,7 @@ public class PlayerJobTests
         Game.Run("aim 13 3", "wait 2", "down Fire2", "wait 2", "aim 13 0", "wait 40", "up Fire2", "wait 30");
         Assert.InRange(barrel.transform.position.y, -0.5f, 1f);
         Assert.InRange(barrel.transform.position.x, 12.5f, 13.5f);
-        Assert.True(Info.getForceBar() < 150);
+        Assert.InRange(Info.getForceBar(), 125, 135);
         Assert.Equal("abilityUse", GameObject.Find("Hold Ability").GetComponent<Animator>().lastPlayed);
 
         Game.Run("aim 3 3", "wait 2", "down Fire2", "wait 2", "aim 3 0", "wait 40", "up Fire2");
@@ -127,13 +127,13 @@ public class PlayerJobTests
         Assert.Equal(135, Info.getForceBar());
         Assert.True(Game.Hero.GetComponent<PlayerController>().isVanished());
         Game.Wait(65);
-        Vector2 landed = new Vector2(3, 2) - new Vector2(3, 2).normalized / 3;
+        Vector2 landed = new Vector2(3, 2);
         Assert.Equal(landed, Game.HeroPos);
         Game.Run("aim -3 -2", "wait 2", "press F", "wait 70");
         Assert.Equal(landed, Game.HeroPos);
         Game.Wait(240);
         Game.Run("press F", "wait 70");
-        Assert.Equal(4 - 1f / 3, (Game.HeroPos - landed).magnitude, 2);
+        Assert.Equal(4, (Game.HeroPos - landed).magnitude, 2);
         Assert.Equal(120, Info.getForceBar());
 
         Make.Set(Stats, "speedLevels", 3);

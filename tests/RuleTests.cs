@@ -50,24 +50,21 @@ public class RuleTests
     public void UpgradeLevelsGiveTheirStats()
     {
         Game.Play("Temple Dungeon");
-        var speed = new List<(float, float)>();
+        var speed = new List<(float, float, float)>();
         var force = new List<(float, float, float, bool)>();
         var health = new List<(int, bool, bool, bool)>();
         for (int lvl = 0; lvl <= 5; lvl++)
         {
             Make.Set(Stats, "speedLevels", lvl).Set("forceLevels", lvl).Set("healthLevels", lvl);
-            speed.Add((Stats.PlayerSpeed, Stats.DodgeChance));
+            speed.Add((Stats.PlayerSpeed, Stats.DodgeChance, Stats.BlinkSpeed));
             force.Add((Stats.ForceGainMultiplier, Stats.DoubleDamageChance, Stats.DoubleShotChance, Stats.UltEnabled));
             health.Add((Stats.PlayerHealth, Stats.RetaliateEnabled, Stats.LifestealEnabled, Stats.GroundSlamEnabled));
         }
-        Assert.Equal(new[] { (300f, 0f), (345f, 0f), (375f, 0f), (405f, 0f), (450f, 0.33f), (525f, 0.5f) }, speed);
+        Assert.Equal(new[] { (300f, 0f, 1f), (345f, 0f, 1f), (375f, 0f, 0.5f), (405f, 0f, 0.5f), (450f, 0.33f, 0.5f), (525f, 0.5f, 0.33f) }, speed);
         Assert.Equal(new[] { (1f, 0f, 0f, false), (1.5f, 0f, 0f, false), (2f, 0.1f, 0f, false), (2.5f, 0.1f, 0.2f, false),
             (3f, 0.2f, 0.2f, false), (3f, 0.2f, 0.2f, true) }, force);
         Assert.Equal(new[] { (6, false, false, false), (8, false, false, false), (8, true, false, false), (10, true, false, false),
             (12, true, true, false), (16, true, true, true) }, health);
-        Assert.Equal(1f, Make.Set(Stats, "speedLevels", 0).BlinkSpeed);
-        Assert.Equal(0.5f, Make.Set(Stats, "speedLevels", 2).BlinkSpeed);
-        Assert.Equal(0.33f, Make.Set(Stats, "speedLevels", 5).BlinkSpeed);
     }
 
     [Fact]

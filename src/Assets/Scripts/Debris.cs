@@ -18,6 +18,7 @@ public class Debris : MonoBehaviour
     {
         GetComponent<Rigidbody2D>().velocity = force;
         GetComponent<BoxCollider2D>().isTrigger = false;
+        CancelInvoke("deactivate");
         Invoke("deactivate", .5f);
     }
     

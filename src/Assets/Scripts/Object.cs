@@ -50,6 +50,7 @@ public abstract class Object : MonoBehaviour
 
         if (health <= 0)
         {
+            destroyed = true;
             if (transform.parent.GetComponent<BattleGround>() != null)
             {
                 transform.parent.GetComponent<BattleGround>().removeBarrel(gameObject);

@@ -47,6 +47,7 @@ public class StaffTrooper : Miniboss
         else if (newState == "DEFLECT")
         {
             indSpeed = 1f;
+            blockedNum = 0;
             blasterAnimator.Play("deflect");
         }
     }

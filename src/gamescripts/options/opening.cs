@@ -58,7 +58,7 @@ public class Opening : MonoBehaviour
             }
 
         }
-        if (Input.GetButtonDown("Fire1"))
+        if (Input.GetButtonDown("Fire1") && !finished)
         {
             if (letterIndex == -1)
             {

@@ -54,7 +54,7 @@ public class DualieTrooper : Miniboss
         float deviation = (Random.value - 0.5f)*currSpread*90;
         Quaternion bulletRot = default(Quaternion);
         bulletRot.eulerAngles = aimObject2.eulerAngles + new Vector3(0,0,deviation);
-        bulletPool.spawnFromPool("EnemyBullet", aimObject2.position, levelInfo.getEnemyBulletSpeed(), bulletRot);
+        bulletPool.spawnFromPool("EnemyBullet", aimObject2.position, levelInfo.getEnemyBulletSpeed()*indBulletSpeed, bulletRot);
         GameObject effect = Instantiate(blasterEffectPrefab, aimObject2.position, aimObject2.rotation);
         effect.transform.Rotate(new Vector3(0,0,90));
         effect.transform.position+= effect.transform.up*-0.1f + effect.transform.right*0.2f;

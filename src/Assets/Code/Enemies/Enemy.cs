@@ -192,7 +192,7 @@ public abstract class Enemy : MonoBehaviour
         changeFaceDir(angle);
         if(Time.time >= nextFireTime)
         {
-            if(sight.collider.gameObject.tag == "Player"){
+            if(sight.collider != null && sight.collider.gameObject.tag == "Player"){
                 shoot();
                 nextFireTime = Time.time + 1/(indFireRate*levelInfo.getEnemyFireRate());
             }

@@ -490,7 +490,8 @@ public class LevelInfo : MonoBehaviour {
         foreach (GameObject projectile in playerProjs) {
             projectile.GetComponent<Rigidbody2D>().velocity /= factor * (playerEffect);
         }
-        StartCoroutine(deactivateSense(factor, playerEffect, time, origValues));
+        // on the SoundManager, which a floor change does not stop, so the values still come back
+        SoundManager.Instance.StartCoroutine(deactivateSense(factor, playerEffect, time, origValues));
     }
 
     #endregion

@@ -61,7 +61,7 @@ public class PlayerStats : MonoBehaviour
     }
     public float BlinkSpeed { 
         get {
-            if (speedLevels == 2) { return 0.5f; }
+            if (speedLevels >= 2 && speedLevels < 5) { return 0.5f; }
             if (speedLevels == 5) { return 0.33f; }
             return 1f;
         } 

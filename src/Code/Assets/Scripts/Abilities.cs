@@ -107,6 +107,10 @@ public class Abilities : MonoBehaviour
         }
         if (Input.GetButton("Fire2"))
         {
+            if (dragging.Count > 0 && !levelInfo.useForce(PlayerStats.Instance.ForceCost / 0.5f * Time.deltaTime))
+            {
+                dragging.Clear();
+            }
             for (int i = 0; i < dragging.Count; i++)
             {
                 Vector2 force = new Vector2(0, 0);
@@ -424,7 +428,10 @@ public class Abilities : MonoBehaviour
                 }
             }
             iters -= 1;
-            blinkTargetPos = blinkTargetPos - (release.normalized/3);
+            if (!canBlink)
+            {
+                blinkTargetPos = blinkTargetPos - (release.normalized/3);
+            }
         }
         if (hitCorr && playerController.getIsFighting())
         {

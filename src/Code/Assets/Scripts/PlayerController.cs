@@ -148,7 +148,7 @@ public class PlayerController : MonoBehaviour
 
     public void retaliate()
     {
-        for (int i = 0; i <= 360; i = i + 20)
+        for (int i = 0; i < 360; i = i + 20)
         {
             changeFaceDir(i);
             aimObject.RotateAround(player.transform.position, Vector3.forward, i - aimObject.eulerAngles.z);
