@@ -2,13 +2,13 @@ using UnityEngine;
 
 public class DodgeText : MonoBehaviour
 {
-    private Transform position;
+    private Transform target;
     private bool started;
 
     public void setup(Transform target)
     {
         started = true;
-        position = target;
+        this.target = target;
     }
 
     // Update is called once per frame
@@ -19,6 +19,6 @@ public class DodgeText : MonoBehaviour
             return;
         }
 
-        transform.position = Camera.main.WorldToScreenPoint(position.position + new Vector3(0.3f, 0.3f));
+        transform.position = Camera.main.WorldToScreenPoint(target.position + new Vector3(0.3f, 0.3f));
     }
 }

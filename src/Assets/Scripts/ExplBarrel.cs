@@ -77,9 +77,9 @@ public class ExplBarrel : Object
             {
                 if (col.gameObject != gameObject)
                 {
-                    Vector2 vec = transform.position - col.transform.position;
-                    Vector2 vv = vec.normalized * 2;
-                    col.gameObject.GetComponent<Object>().getHit(5, (vv - vec) * -40);
+                    Vector2 dir = transform.position - col.transform.position;
+                    Vector2 dirOnCircle = dir.normalized * 2;
+                    col.gameObject.GetComponent<Object>().getHit(5, (dirOnCircle - dir) * -40);
                     affectedObjects.Add(col.gameObject);
                 }
             }
@@ -92,9 +92,9 @@ public class ExplBarrel : Object
             {
                 if (col.gameObject != gameObject)
                 {
-                    Vector2 vec = transform.position - col.transform.position;
-                    Vector2 vv = vec.normalized * 2;
-                    col.gameObject.GetComponent<Debris>().activate((vv - vec) * -40);
+                    Vector2 dir = transform.position - col.transform.position;
+                    Vector2 dirOnCircle = dir.normalized * 2;
+                    col.gameObject.GetComponent<Debris>().activate((dirOnCircle - dir) * -40);
                     affectedObjects.Add(col.gameObject);
                 }
             }

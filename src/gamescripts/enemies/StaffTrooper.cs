@@ -120,18 +120,18 @@ public class StaffTrooper : Miniboss
     {
         StartCoroutine(sineThrow(dur));
     }
-    IEnumerator sineThrow(float speed)
+    IEnumerator sineThrow(float dur)
     {
         Vector2 orig = aimObject.localPosition;
         Vector2 throwDir = lookDir;
         float dodgeRoll = Random.value;
-        for (int i = 0; i < 60*speed; i++)
+        for (int i = 0; i < 60*dur; i++)
         {
             if(throwDir.magnitude > staffThrowRange)
             {
                 throwDir = throwDir.normalized * staffThrowRange;
             }
-            aimObject.localPosition = orig + throwDir * Mathf.Sin(Mathf.PI * i / (60 * speed));
+            aimObject.localPosition = orig + throwDir * Mathf.Sin(Mathf.PI * i / (60 * dur));
             if (i % 25 == 0)
             {
                 blasterAnimator.Play(weaponName);
@@ -152,7 +152,7 @@ public class StaffTrooper : Miniboss
                     }
                     else if (col.gameObject.tag == "Object")
                     {
-                        col.gameObject.GetComponent<Object>().getHit(1, throwDir * Mathf.Cos(Mathf.PI * i / (60f * speed)) * Mathf.PI * 2f / speed);
+                        col.gameObject.GetComponent<Object>().getHit(1, throwDir * Mathf.Cos(Mathf.PI * i / (60f * dur)) * Mathf.PI * 2f / dur);
                     }
                 }
             }

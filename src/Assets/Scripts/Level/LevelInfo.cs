@@ -371,8 +371,8 @@ public class LevelInfo : MonoBehaviour {
         onFinalbossFloor = false;
         StopAllCoroutines();
         string sceneName = SceneManager.GetActiveScene().name;
-        int num = sceneName.IndexOf(" ");
-        SceneManager.LoadScene(sceneName.Substring(0, num) + " Dungeon");
+        int spaceIndex = sceneName.IndexOf(" ");
+        SceneManager.LoadScene(sceneName.Substring(0, spaceIndex) + " Dungeon");
     }
     public virtual void actuallyLoadMiniboss() {
         paused = false;
@@ -381,8 +381,8 @@ public class LevelInfo : MonoBehaviour {
         onMinibossFloor = true;
         StopAllCoroutines();
         string sceneName = SceneManager.GetActiveScene().name;
-        int num = sceneName.IndexOf(" ");
-        SceneManager.LoadScene(sceneName.Substring(0, num) + " Miniboss");
+        int spaceIndex = sceneName.IndexOf(" ");
+        SceneManager.LoadScene(sceneName.Substring(0, spaceIndex) + " Miniboss");
     }
     public virtual void actuallyLoadFinalboss() {
         paused = false;
@@ -391,8 +391,8 @@ public class LevelInfo : MonoBehaviour {
         onFinalbossFloor = true;
         StopAllCoroutines();
         string sceneName = SceneManager.GetActiveScene().name;
-        int num = sceneName.IndexOf(" ");
-        SceneManager.LoadScene(sceneName.Substring(0, num) + " Finalboss");
+        int spaceIndex = sceneName.IndexOf(" ");
+        SceneManager.LoadScene(sceneName.Substring(0, spaceIndex) + " Finalboss");
     }
 
     protected void loadFloor() {

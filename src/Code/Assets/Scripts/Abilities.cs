@@ -382,14 +382,14 @@ public class Abilities : MonoBehaviour
     protected virtual IEnumerator reBlink(float time)
     {
         yield return new WaitForSeconds(time);
-        Vector2 gp = cam.ScreenToWorldPoint(Input.mousePosition);
+        Vector2 cursorPos = cam.ScreenToWorldPoint(Input.mousePosition);
         Vector2 prevPos = playerController.getPlayerPos();
 
-        Vector2 release = gp - prevPos;
-        Vector2 blinkTargetPos = gp;
-        if (release.magnitude > maxBlinkDist)
+        Vector2 toCursor = cursorPos - prevPos;
+        Vector2 blinkTargetPos = cursorPos;
+        if (toCursor.magnitude > maxBlinkDist)
         {
-            blinkTargetPos = release.normalized * maxBlinkDist + prevPos;
+            blinkTargetPos = toCursor.normalized * maxBlinkDist + prevPos;
         }
 
         bool canBlink = false;
@@ -400,10 +400,10 @@ public class Abilities : MonoBehaviour
             foreach (Transform layer in GameObject.Find("Grid").transform)
             {
                 Tilemap tempGrid = layer.GetComponent<Tilemap>();
-                Tile tt = tempGrid.GetTile<Tile>(tempGrid.WorldToCell(blinkTargetPos));
-                if (tt != null)
+                Tile tile = tempGrid.GetTile<Tile>(tempGrid.WorldToCell(blinkTargetPos));
+                if (tile != null)
                 {
-                    if (tt.name == levelInfo.getFloorTile().name || tt.name.Substring(0, 5) == "floor" || tt.name == levelInfo.getExitTile().name)
+                    if (tile.name == levelInfo.getFloorTile().name || tile.name.Substring(0, 5) == "floor" || tile.name == levelInfo.getExitTile().name)
                     {
                         canBlink = true;
                         break;
@@ -413,10 +413,10 @@ public class Abilities : MonoBehaviour
                         if(child.tag == "Corridor")
                         {
                             tempGrid = child.GetComponent<Tilemap>();
-                            tt = tempGrid.GetTile<Tile>(tempGrid.WorldToCell(blinkTargetPos));
-                            if (tt != null)
+                            tile = tempGrid.GetTile<Tile>(tempGrid.WorldToCell(blinkTargetPos));
+                            if (tile != null)
                             {
-                                if (tt.name == levelInfo.getFloorTile().name || tt.name.Substring(0, 5) == "floor")
+                                if (tile.name == levelInfo.getFloorTile().name || tile.name.Substring(0, 5) == "floor")
                                 {
                                     canBlink = true;
                                     hitCorr = true;
@@ -430,7 +430,7 @@ public class Abilities : MonoBehaviour
             iters -= 1;
             if (!canBlink)
             {
-                blinkTargetPos = blinkTargetPos - (release.normalized/3);
+                blinkTargetPos = blinkTargetPos - (toCursor.normalized/3);
             }
         }
         if (hitCorr && playerController.getIsFighting())
