@@ -141,9 +141,8 @@ public abstract class Enemy : MonoBehaviour
     {
         if(Time.time > patrolTime)
         {
-            float time = Random.Range(4f, 10f);
-            patrolTime = Time.time + time;
-            patrolDir = new Vector2((float)Random.Range(-1,2), (float)Random.Range(-1,2));
+            patrolTime = Time.time + Random.Range(4f, 10f);
+            patrolDir = new Vector2(Random.Range(-1,2), Random.Range(-1,2));
             patrolDir.Normalize();
 
             angle = Mathf.Atan2(patrolDir.y,patrolDir.x) * Mathf.Rad2Deg - 90;

@@ -38,12 +38,12 @@ public class PlayerStats : MonoBehaviour
     [SerializeField] private int speedLevels;
     public int SpeedLevels { get {return speedLevels;} private set {}}
     public float PlayerSpeed { get { 
-        if (speedLevels == 1) { return (float) baseSpeed * 1.15f;}
-        if (speedLevels == 2) { return (float) baseSpeed * 1.25f;}
-        if (speedLevels == 3) { return (float) baseSpeed * 1.35f;}
-        if (speedLevels == 4) { return (float) baseSpeed * 1.5f;}
-        if (speedLevels == 5) { return (float) baseSpeed * 1.75f;}
-        return (float) baseSpeed;
+        if (speedLevels == 1) { return baseSpeed * 1.15f;}
+        if (speedLevels == 2) { return baseSpeed * 1.25f;}
+        if (speedLevels == 3) { return baseSpeed * 1.35f;}
+        if (speedLevels == 4) { return baseSpeed * 1.5f;}
+        if (speedLevels == 5) { return baseSpeed * 1.75f;}
+        return baseSpeed;
     } private set { speedLevels = (int) value; }}
     public int SpeedEssenceCost { 
         get {
