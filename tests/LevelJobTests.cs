@@ -1,4 +1,4 @@
-// Jobs 14-26 of JOBS.md, played through the host's scenes.
+// Pause, dungeon fights and breakables, the boss floors, floor changes, death, the tutorial, sound, sense, god mode and the log console, played through the host's scenes.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -28,7 +28,7 @@ public class LevelJobTests
     static void WaitFor(System.Func<bool> done, int frames) { for (int i = 0; i < frames && !done(); i++) Game.Wait(1); }
 
     [Fact]
-    public void Job14_PauseFreezesTheFloorAndItsMenuResumesShowsOptionsRestartsAndQuits()
+    public void PauseFreezesTheFloorAndItsMenuResumesShowsOptionsRestartsAndQuits()
     {
         Game.Play("Temple Dungeon");
         var trooper = GameObject.Find("Trooper");
@@ -59,7 +59,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job15_TroopersPatrolSpotChaseAndAttackLockTheRoomLoseAggroAndDieForEssenceAndForce()
+    public void TroopersPatrolSpotChaseAndAttackLockTheRoomLoseAggroAndDieForEssenceAndForce()
     {
         Game.Play("Temple Dungeon");
         var troopers = new[] { "Trooper", "AHPTrooper", "BatonTrooper", "BurstTrooper", "ShotgunTrooper" }.Select(GameObject.Find).ToArray();
@@ -89,7 +89,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job16_DualieDashesAndSpinsStaffTrooperDeflectsAndThrowsItsStaff()
+    public void DualieDashesAndSpinsStaffTrooperDeflectsAndThrowsItsStaff()
     {
         Game.Play("Temple Dungeon");
         GameObject dualie = GameObject.Find("DualieTrooper"), staff = GameObject.Find("StaffTrooper");
@@ -126,7 +126,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job17_BreakablesShowDamageBreakIntoDebrisAndTheExplosiveBarrelBlastsAround()
+    public void BreakablesShowDamageBreakIntoDebrisAndTheExplosiveBarrelBlastsAround()
     {
         Game.Play("Temple Dungeon");
         GameObject barrel = GameObject.Find("Barrel"), crate = GameObject.Find("Crate"), box = GameObject.Find("Case"),
@@ -156,7 +156,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job18_MinibossIntroFillsTheBarFightsIsDefeatedHealsAndTheExitLeadsToTheNextFloor()
+    public void MinibossIntroFillsTheBarFightsIsDefeatedHealsAndTheExitLeadsToTheNextFloor()
     {
         Game.Load("Temple Miniboss");
         GameObject boss = GameObject.Find("RifleBoss");
@@ -195,7 +195,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job19_FinalFloorTwoBossesAndBarsBothDownUpgradeTheWeaponAndTheClosingWordsPlayNearTheExit()
+    public void FinalFloorTwoBossesAndBarsBothDownUpgradeTheWeaponAndTheClosingWordsPlayNearTheExit()
     {
         Game.Load("Temple Finalboss");
         GameObject boss = GameObject.Find("RifleBoss"), boss2 = GameObject.Find("RifleBoss2");
@@ -233,7 +233,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job20_ExitsFadeToTheNextDungeonTheMinibossAtHalfwayTheFinalAtTheTopAndFloorsGetHarder()
+    public void ExitsFadeToTheNextDungeonTheMinibossAtHalfwayTheFinalAtTheTopAndFloorsGetHarder()
     {
         Game.Play("Temple Dungeon");
         var info = LevelInfo.Instance;
@@ -262,7 +262,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job21_DeathScreenFadesInAndRespawnsOrGoesToTheMenuOrQuits()
+    public void DeathScreenFadesInAndRespawnsOrGoesToTheMenuOrQuits()
     {
         Game.Play("Temple Dungeon");
         for (int i = 0; i < 6; i++) { Game.Hero.GetComponent<PlayerController>().getHit(); Game.Wait(100); }
@@ -284,7 +284,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job22_TutorialWalksEveryPhaseFromTheFirstWordsToTheExit()
+    public void TutorialWalksEveryPhaseFromTheFirstWordsToTheExit()
     {
         Game.Play("Tutorial");
         var tm = TutorialManager.TutInstance;
@@ -362,7 +362,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job23_SoundsAreThrottledAndMusicFollowsTheFloorPauseVolumeAndPitch()
+    public void SoundsAreThrottledAndMusicFollowsTheFloorPauseVolumeAndPitch()
     {
         Game.Play("Temple Dungeon");
         Assert.Equal("dungeon2", Music.clip.name);
@@ -391,7 +391,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job24_SenseSlowsEnemiesAndTheirBulletsThenRestoresGradually()
+    public void SenseSlowsEnemiesAndTheirBulletsThenRestoresGradually()
     {
         Game.Play("Temple Dungeon");
         var info = LevelInfo.Instance;
@@ -423,7 +423,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job25_GodModeKeyWorksOnlyWhenUnlocked()
+    public void GodModeKeyWorksOnlyWhenUnlocked()
     {
         Game.Play("Temple Dungeon");
         Game.Run("press I", "wait 1");
@@ -437,7 +437,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void Job26_CtrlBackquoteTogglesTheLogConsole()
+    public void CtrlBackquoteTogglesTheLogConsole()
     {
         Game.Play("Temple Dungeon");
         Game.Run("press P", "click Restart", "wait 160", "press BackQuote", "wait 1");

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1-3: the main menu, the opening words and the options
+// The main menu, the opening words and the options
 public class MenuJobTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 4-13: what the templar does, in the dungeon's start room and its first fight room
+// What the templar does, in the dungeon's start room and its first fight room
 public class PlayerJobTests
 {
     static LevelInfo Info => LevelInfo.Instance;
